@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using ZXing.Mobile;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Linq;

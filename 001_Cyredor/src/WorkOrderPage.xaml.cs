@@ -15,8 +15,8 @@ namespace Cyredor
     {
         public WorkOrderPage()
         {
-            NavigationPage.SetHasNavigationBar(this, false);
-            Page.SetUseSafeArea(On<iOS>(), true);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
 
             InitializeComponent();
 
