@@ -14,7 +14,7 @@ namespace Cyredor
             get { return Device.RuntimePlatform == Device.iOS; }
         }
 
-        public static readonly String ApiURL = "https://api.example";
+        public static readonly String ApiURL = Environment.GetEnvironmentVariable("API_URL") ?? "https://api.example";
 
         //important for setting and getting userdefaults
         public static readonly String Key_Name = "Key_Name";

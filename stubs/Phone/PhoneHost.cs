@@ -92,7 +92,7 @@ namespace Phone
         /// <summary>One command of the screen: type, tap, answer, pick, scan, deny or allow.</summary>
         public void Do(string command)
         {
-            var words = command.Trim().Split(new[] { ' ' }, 2);
+            var words = command.TrimStart().Split(new[] { ' ' }, 2);
             var rest = words.Length > 1 ? words[1] : "";
             switch (words[0])
             {
