@@ -61,13 +61,19 @@ namespace Cyredor.Tests
             }));
         }
 
-        /// <summary>Signed in, with a number, a work-order photo and the given photos.</summary>
+        /// <summary>The commands that give a job a number, a work-order photo and the given photos.</summary>
+        protected string[] AllSteps(params int[] photoSizes)
+        {
+            return new[] { "tap Step1Cell", "type eCode 4711", "tap btnNext",
+                "tap Step2Cell", Pick(100), "tap btnSelectPhoto",
+                "tap Step3Cell", Pick(photoSizes), "tap btnSelectPhoto" };
+        }
+
+        /// <summary>Signed in, with all three steps done.</summary>
         protected PhoneHost StartWithAllSteps(params int[] photoSizes)
         {
             StoreSignIn("Jan");
-            return Start("tap Step1Cell", "type eCode 4711", "tap btnNext",
-                "tap Step2Cell", Pick(100), "tap btnSelectPhoto",
-                "tap Step3Cell", Pick(photoSizes), "tap btnSelectPhoto");
+            return Start(AllSteps(photoSizes));
         }
     }
 }

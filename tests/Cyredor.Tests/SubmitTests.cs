@@ -58,8 +58,7 @@ namespace Cyredor.Tests
             var start = new ProcessStartInfo("dotnet", typeof(PhoneHost).Assembly.Location) { RedirectStandardInput = true, RedirectStandardOutput = true };
             start.Environment["API_URL"] = "http://127.0.0.1:" + port;
             using var program = Process.Start(start);
-            program.StandardInput.Write(string.Join("\n", "tap Step1Cell", "type eCode 4711", "tap btnNext",
-                "tap Step2Cell", Pick(100), "tap btnSelectPhoto", "tap Step3Cell", Pick(100), "tap btnSelectPhoto", "tap btnSubmit") + "\n");
+            program.StandardInput.Write(string.Join("\n", AllSteps(100)) + "\ntap btnSubmit\n");
             program.StandardInput.Close();
             var output = program.StandardOutput.ReadToEnd();
             program.WaitForExit();
