@@ -83,7 +83,9 @@ namespace Cyredor
             {
                 // The start page depends only on the stored name or e-mail; see
                 // AppManager.IsLoggedIn.
-                MainPage = new NavigationPage(new StepsPage());
+                mStepsPage = new StepsPage();
+                mNavigationPage = new NavigationPage(mStepsPage);
+                MainPage = mNavigationPage;
             }
             else
             {
@@ -114,8 +116,9 @@ namespace Cyredor
         {
             if (pageName.Equals(AppManager.StepsPage))
             {
-                // The first StepsPage request builds the navigation root. Later requests return to
-                // it by closing an open modal page, otherwise by popping to the root.
+                // After a start without a stored sign-in, the first StepsPage request builds the
+                // navigation root. Later requests return to it by closing an open modal page,
+                // otherwise by popping to the root.
                 if (mApp.mNavigationPage == null)
                 {
                     mApp.mStepsPage = new StepsPage();
@@ -136,8 +139,8 @@ namespace Cyredor
             }
             else if (pageName.Equals(AppManager.LoginPage))
             {
-                // This branch and the ones below use mStepsPage, which only the StepsPage branch
-                // above sets.
+                // This branch and the ones below use mStepsPage, which the constructor or the
+                // StepsPage branch above sets.
                 await mApp.mStepsPage.Navigation.PushModalAsync(new LoginPage());
 
             }

@@ -64,7 +64,11 @@ namespace Cyredor
             ApiService = new ApiService();
 
             if ( AppManager.Instance.IsLoggedIn)
-                MainPage = new NavigationPage(new StepsPage( AppManager.STEP_NONE));
+            {
+                mStepsPage = new StepsPage( AppManager.STEP_NONE);
+                mNavigationPage = new NavigationPage(mStepsPage);
+                MainPage = mNavigationPage;
+            }
             else
                 MainPage = new LoginPage();
 
@@ -84,8 +88,8 @@ namespace Cyredor
         {
             if (pageName.Equals(AppManager.StepsPage))
             {
-                // The first request builds the navigation stack and replaces MainPage, and info is
-                // used only then. Later requests close an open modal first, or otherwise pop to
+                // The first request after a start without a sign-in builds the navigation stack and
+                // replaces MainPage, and info is used only then. Later requests close an open modal first, or otherwise pop to
                 // the root.
                 if (mApp.mNavigationPage == null)
                 {
@@ -105,8 +109,8 @@ namespace Cyredor
             else
             if (pageName.Equals(AppManager.LoginPage))
             {
-                // This branch and the ones below need mStepsPage, which only the first StepsPage
-                // request sets. The login page is shown modally so that the StepsPage branch can
+                // This branch and the ones below need mStepsPage, which the constructor or the
+                // first StepsPage request sets. The login page is shown modally so that the StepsPage branch can
                 // close it.
                 await mApp.mStepsPage.Navigation.PushModalAsync(new LoginPage());
             }

@@ -17,6 +17,8 @@ namespace Cyredor.Tests
             var phone = Start();
             Assert.IsType<NavigationPage>(phone.App.MainPage);
             Assert.StartsWith("== StepsPage\nNameLabel: Jan\nTitleLabel1: Welkom, \nTitleLabel2: Jan \n", phone.Screen);
+            phone.Run(() => App.ShowPage(AppManager.NumberPage));
+            Assert.StartsWith("== NumberPage\n", phone.Screen);
         }
 
         [Fact]
