@@ -35,6 +35,7 @@ namespace Cyredor.Tests
 
         [Theory]
         [InlineData("jan@example.com", true)]
+        [InlineData("jan@example.online", true)]
         [InlineData("jan@[127.0.0.1]", true)]
         [InlineData(null, false)]
         [InlineData("jan@example", false)]
