@@ -83,6 +83,8 @@ namespace Cyredor
 
         private StreamContent CreateFileContent(Stream stream, string fileName, string contentType, string name)
         {
+            // A photo that an earlier attempt of the same job already sent is sent again from its start.
+            stream.Position = 0;
             StreamContent fileContent = new StreamContent(stream);
             fileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data")
             {

@@ -14,6 +14,8 @@ namespace Cyredor.Tests
         public void SubmitAcceptedByTheServerShowsSuccessAndResetsTheJob()
         {
             var phone = StartWithAllSteps(200, 300);
+            // An earlier attempt whose answer never came back: the job is sent again in full.
+            phone.Run(async () => await App.ApiService.PostWorkOrder("Jan", "jan@example.com", "4711"));
             Do(phone, "tap btnSubmit");
             Assert.StartsWith("== SendPage\nTitleLabel: Gelukt!\n", phone.Screen);
             Assert.Equal(AppManager.STEP_NONE, AppManager.Instance.CurrentStep);
