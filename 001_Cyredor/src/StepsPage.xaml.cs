@@ -263,8 +263,6 @@ namespace Cyredor
 
                 SetStepLabelIsOnlyLabel(Step1TitleLabel, false);
                 SetStepLabelIsOnlyLabel(Step2TitleLabel, false);
-                // Step 3's title stays centred even when its subtitle is visible in STEP3, unlike
-                // steps 1 and 2.
                 SetStepLabelIsOnlyLabel(Step3TitleLabel, true);
 
                 Step1SubtitleLabel.IsEnabled = true;
@@ -295,7 +293,7 @@ namespace Cyredor
 
                 SetStepLabelIsOnlyLabel(Step1TitleLabel, false);
                 SetStepLabelIsOnlyLabel(Step2TitleLabel, false);
-                SetStepLabelIsOnlyLabel(Step3TitleLabel, true);
+                SetStepLabelIsOnlyLabel(Step3TitleLabel, false);
 
                 Step1SubtitleLabel.IsVisible = true;
                 Step2SubtitleLabel.IsVisible = true;

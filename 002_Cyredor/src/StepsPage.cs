@@ -285,7 +285,7 @@ namespace Cyredor
 
                 this.SetStepLabelIsOnlyLabel(Step1TitleLabel, false);
                 this.SetStepLabelIsOnlyLabel(Step2TitleLabel, false);
-                this.SetStepLabelIsOnlyLabel(Step3TitleLabel, true);
+                this.SetStepLabelIsOnlyLabel(Step3TitleLabel, false);
 
                 Step1SubtitleLabel.IsVisible = true;
                 Step2SubtitleLabel.IsVisible = true;
