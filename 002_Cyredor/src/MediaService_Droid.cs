@@ -70,7 +70,16 @@ namespace Cyredor
             }
 
             var context = Xamarin.Essentials.Platform.CurrentActivity ?? Application.Context;
-            context.StartActivity(CreateMediaIntent(multiSelect));
+            try
+            {
+                context.StartActivity(CreateMediaIntent(multiSelect));
+            }
+            catch
+            {
+                // Frees the slot again, so a later pick can start.
+                CompletionSourceMulti = null;
+                throw;
+            }
 
             // Subscribes after starting the activity, so the handler is attached only once the
             // intent has been issued.
@@ -81,7 +90,11 @@ namespace Cyredor
 
         public Stream ScaleAndRotateImage(MediaFile file, float maxResolution = 1200)
         {
-            Bitmap bitmap = BitmapFactory.DecodeStream(file.GetStreamWithImageRotatedForExternalStorage());
+            Bitmap bitmap;
+            using (var stream = file.GetStreamWithImageRotatedForExternalStorage())
+            {
+                bitmap = BitmapFactory.DecodeStream(stream);
+            }
             Matrix matrix = new Matrix();
             int w = bitmap.Width;
             int h = bitmap.Height;
@@ -146,7 +159,7 @@ namespace Cyredor
 
         private Intent CreateMediaIntent(bool multiSelect, bool tasked = true)
         {
-            var intent = new Intent(Xamarin.Essentials.Platform.CurrentActivity, typeof(CustomMediaPickerActivity));
+            var intent = new Intent(Xamarin.Essentials.Platform.CurrentActivity ?? Application.Context, typeof(CustomMediaPickerActivity));
             intent.PutExtra("multi_select", multiSelect);
             // Required because the context may be the application context, which cannot start an
             // activity without a new task.
