@@ -24,11 +24,12 @@ namespace Cyredor {
             this.zxing = new ZXingScannerView { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
             // The scanner reports results off the UI thread; alerts and navigation must run on the
             // main thread.
-            this.zxing.OnScanResult += (result) =>
+            this.zxing.OnScanResult += (result) => {
+               // Analysis pauses at once, before the main thread runs, so later frames of the same
+               // code are not reported while a dialog is open; each path below either resumes it or
+               // leaves the page.
+               this.zxing.IsAnalyzing = false;
                Device.BeginInvokeOnMainThread(async () => {
-                   // Analysis pauses while a dialog is open so the same code is not reported again
-                   // in the meantime; each path below either resumes it or leaves the page.
-                   this.zxing.IsAnalyzing = false;
                    bool validated = ScannedBarCodeIsValid(result.Text);
                    string errorMessage = "De barcode '" + (result.Text ?? "-") + "' is niet geldig. Scan aub de barcode van de montagebon";
                    if (validated == false) {
@@ -50,6 +51,7 @@ namespace Cyredor {
                        this.zxing.IsAnalyzing = true;
                    }
                });
+            };
 
             var boxview1 = new BoxView() {
                 BackgroundColor = Colors.BackgroundDarkColor, HeightRequest = 1, VerticalOptions = LayoutOptions.CenterAndExpand

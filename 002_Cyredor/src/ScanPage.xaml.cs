@@ -28,14 +28,14 @@ namespace Cyredor
 
 			zxing.OnScanResult += (result) =>
 			{
+				// Analysis pauses at once, before the main thread runs, so later frames don't raise
+				// more alerts. It resumes after an invalid scan or when the user picks "Opnieuw".
+				zxing.IsAnalyzing = false;
+
 				// The scan result arrives off the UI thread, and alerts and navigation must run on
 				// the main thread.
 				Device.BeginInvokeOnMainThread(async () =>
 				{
-					// Analysis pauses while a dialog is open so later frames don't raise more
-					// alerts. It resumes after an invalid scan or when the user picks "Opnieuw".
-					zxing.IsAnalyzing = false;
-
 					bool validScanResult = ScannedBarCodeIsValid(result.Text);
 					string barCode = $"De barcode '{result.Text ?? "-"}' is niet geldig. Scan aub de barcode van de montagebon";
 

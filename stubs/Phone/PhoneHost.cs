@@ -202,15 +202,22 @@ namespace Phone
             alert.SetResult(alert.Accept == text);
         }
 
-        /// <summary>The camera reads a barcode; the scanner takes it only while it scans and analyses.</summary>
+        /// <summary>The camera reads a barcode on three frames in a row, on its own thread and before
+        /// the main thread runs again; the scanner takes a frame only while it scans and analyses.</summary>
         void Scan(string text)
         {
             var scanner = Shown(VisiblePage).OfType<ZXingScannerView>().FirstOrDefault()
                 ?? throw new ArgumentException("no scanner on screen");
-            if (scanner.IsScanning && scanner.IsAnalyzing)
+            Task.Run(() =>
             {
-                scanner.RaiseScanResult(new Result(text, null, null, BarcodeFormat.All_1D));
-            }
+                for (var frame = 0; frame < 3; frame++)
+                {
+                    if (scanner.IsScanning && scanner.IsAnalyzing)
+                    {
+                        scanner.RaiseScanResult(new Result(text, null, null, BarcodeFormat.All_1D));
+                    }
+                }
+            }).Wait();
         }
 
         /// <summary>Enables the page on screen and, when it changed, sends Disappearing to the

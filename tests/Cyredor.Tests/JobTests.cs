@@ -123,6 +123,7 @@ namespace Cyredor.Tests
             StoreSignIn("Jan");
             var phone = Start("tap Step1Cell", "tap btnStartScan", "scan 12-34");
             Assert.Contains("alert: Ongeldige scan code | De barcode '12-34' is niet geldig.", phone.Screen);
+            Assert.Single(phone.Screen.Split('\n'), line => line.StartsWith("alert:"));
             Do(phone, "answer OK", "scan 12345678901234567");
             Assert.Contains("alert: Ongeldige scan code |", phone.Screen);
 
