@@ -75,14 +75,16 @@ namespace Cyredor {
                             return files.Select(x => DependencyService.Get<IMediaService>().ScaleAndRotateImage(x, 1200f)).ToList();
                         });
 
-                        // If scaling throws, this line is skipped and the loading dialog stays on
-                        // screen.
+                        // If scaling throws, this line is skipped and the catch below hides the
+                        // loading dialog.
                         UserDialogs.Instance.HideLoading();
 
                         this.OnSelectedPhotos(streams);
                     }
                 }
             } catch (Exception) {
+                UserDialogs.Instance.HideLoading();
+                await DisplayAlert("Foutje", "Er is iets fout gegaan met het selecteren van de foto's. Probeer nogmaals.", "OK");
             } finally {
                 btnSelectPhoto.IsEnabled = true;
             }

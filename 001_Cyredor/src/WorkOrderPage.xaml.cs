@@ -75,6 +75,7 @@ namespace Cyredor
             }
             catch (Exception)
             {
+                await this.DisplayAlert("Foutje", "Er is iets fout gegaan met het selecteren van de foto. Probeer nogmaals.", "OK");
             }
 
             this.btnSelectPhoto.IsEnabled = true;

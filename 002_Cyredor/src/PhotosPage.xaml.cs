@@ -44,6 +44,7 @@ namespace Cyredor
 			{
 				if (Device.RuntimePlatform == "Android")
 				{
+					MessagingCenter.Unsubscribe<List<string>>(this, "ImagesPath");
 					MessagingCenter.Subscribe<List<string>>(this, "ImagesPath", new Action<List<string>>((paths) =>
 					{
 						foreach (var item in paths)
@@ -58,6 +59,7 @@ namespace Cyredor
 			}
 			catch (Exception)
 			{
+				OnSelectedPhotos(-1);
 			}
 		}
 

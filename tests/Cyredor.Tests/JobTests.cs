@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -173,6 +174,10 @@ namespace Cyredor.Tests
             var phone = StartWithAllSteps(Enumerable.Repeat(10, 11).ToArray());
             Assert.Contains("alert: Selecteren mislukt |", phone.Screen);
             Assert.Empty(AppManager.Instance.WorkPhotos);
+
+            Do(phone, "answer OK", "pick " + Path.Combine(Home, "unreadable.jpg"), "tap btnSelectPhoto");
+            Assert.Contains("alert: Foutje |", phone.Screen);
+            Assert.DoesNotContain("loading:", phone.Screen);
 
             Do(phone, "answer OK", Pick(Enumerable.Repeat(10, 10).ToArray()), "tap btnSelectPhoto");
             Assert.Equal(10, AppManager.Instance.WorkPhotos.Count);
