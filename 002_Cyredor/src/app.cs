@@ -89,8 +89,8 @@ namespace Cyredor
             if (pageName.Equals(AppManager.StepsPage))
             {
                 // The first request after a start without a sign-in builds the navigation stack and
-                // replaces MainPage, and info is used only then. Later requests close an open modal first, or otherwise pop to
-                // the root.
+                // replaces MainPage, and info is used only then. Later requests close an open modal
+                // first, or otherwise pop to the root.
                 if (mApp.mNavigationPage == null)
                 {
                     mApp.mStepsPage = new StepsPage(info);
@@ -110,8 +110,8 @@ namespace Cyredor
             if (pageName.Equals(AppManager.LoginPage))
             {
                 // This branch and the ones below need mStepsPage, which the constructor or the
-                // first StepsPage request sets. The login page is shown modally so that the StepsPage branch can
-                // close it.
+                // first StepsPage request sets. The login page is shown modally so that the
+                // StepsPage branch can close it.
                 await mApp.mStepsPage.Navigation.PushModalAsync(new LoginPage());
             }
             else
