@@ -45,7 +45,7 @@ namespace Cyredor {
             try {
                 btnSelectPhoto.IsEnabled = false;
 
-                if (Device.RuntimePlatform == "iOS") {
+                if (Device.RuntimePlatform == Device.iOS) {
                     // Register the handler which will be triggered when the picking process is complete.
                     var mediaService = DependencyService.Get<IMediaService>();
                     // Removing before adding keeps exactly one subscription even if the button is

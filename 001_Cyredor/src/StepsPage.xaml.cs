@@ -332,7 +332,7 @@ namespace Cyredor
 
             // On Android the loader is given a short pause before the request starts, so it has
             // time to show.
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 await System.Threading.Tasks.Task.Delay(300);
             }

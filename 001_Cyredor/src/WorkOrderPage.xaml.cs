@@ -42,7 +42,7 @@ namespace Cyredor
             {
                 this.btnSelectPhoto.IsEnabled = false;
 
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     var service = DependencyService.Get<IMediaService>();
                     service.OnPicked -= MediaService_OnPicked;

@@ -51,7 +51,7 @@ namespace Cyredor
             {
                 // On iOS an earlier refused camera permission is reported here instead of opening
                 // a scanner that cannot work.
-                if (Device.RuntimePlatform == "iOS" && DependencyService.Get<IMediaService>().CameraAccessDenied())
+                if (Device.RuntimePlatform == Device.iOS && DependencyService.Get<IMediaService>().CameraAccessDenied())
                 {
                     await DisplayAlert("Geen toestemming", "U heeft eerder geen toestemming gegeven om de camera te gebruiken. De app heeft hiervoor toestemming nodig om de scanner te kunnen starten. U kunt alsnog toestemming geven door naar de Instellingen app te gaan vanuit het home scherm, te klikken op Cyredor en de Camera aan te zetten.", "OK");
                     return;

@@ -42,7 +42,7 @@ namespace Cyredor
 		{
 			try
 			{
-				if (Device.RuntimePlatform == "Android")
+				if (Device.RuntimePlatform == Device.Android)
 				{
 					MessagingCenter.Unsubscribe<List<string>>(this, "ImagesPath");
 					MessagingCenter.Subscribe<List<string>>(this, "ImagesPath", new Action<List<string>>((paths) =>
