@@ -86,30 +86,30 @@ namespace Cyredor
             }
             else
             {
-                var AllowedCharacters = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
-                var newChar = false;
-                string newCharV = null;
+                var allowedCharacters = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
+                var removeLastCharacter = false;
+                string newText = null;
                 try
                 {
                     // Only the last character is checked, so a typed character outside ASCII
                     // letters and digits is removed: "AB-" becomes "AB". Failures here, such as an
                     // index out of range, are ignored.
-                    var txt = e.NewTextValue.Substring(eCode.Text.Length - 1, 1);
-                    if (txt != null)
+                    var lastCharacter = e.NewTextValue.Substring(eCode.Text.Length - 1, 1);
+                    if (lastCharacter != null)
                     {
-                        if (!AllowedCharacters.Contains(txt))
+                        if (!allowedCharacters.Contains(lastCharacter))
                         {
-                            newChar = true;
-                            newCharV = eCode.Text.Substring(0, eCode.Text.Length - 1);
+                            removeLastCharacter = true;
+                            newText = eCode.Text.Substring(0, eCode.Text.Length - 1);
                         }
                     }
                 }
                 catch { }
 
-                if (newChar && newCharV != null)
+                if (removeLastCharacter && newText != null)
                 {
                     // Assigning Text raises this handler again with the shortened value.
-                    eCode.Text = newCharV;
+                    eCode.Text = newText;
                 }
 
                 btnNext.IsEnabled = true;
@@ -118,8 +118,7 @@ namespace Cyredor
                 // Caps the number at 16 characters; a longer paste keeps the first 16.
                 if (eCode.Text.Length > 16)
                 {
-                    var t = eCode.Text;
-                    eCode.Text = t.Substring(0, 16);
+                    eCode.Text = eCode.Text.Substring(0, 16);
                 }
             }
         }

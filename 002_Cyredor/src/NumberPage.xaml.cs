@@ -78,7 +78,7 @@ namespace Cyredor
             else
             {
                 // Only ASCII letters and digits are allowed.
-                var numbers = @"0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
+                var allowedCharacters = @"0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
                 bool removeLastCharacter = false;
                 string newText = null;
 
@@ -88,7 +88,7 @@ namespace Cyredor
                     // character in the middle stays. An empty field makes Substring throw, which
                     // the empty catch swallows.
                     string lastCharacter = e.NewTextValue.Substring(eCode.Text.Length - 1, 1);
-                    if (lastCharacter != null && !numbers.Contains(lastCharacter))
+                    if (lastCharacter != null && !allowedCharacters.Contains(lastCharacter))
                     {
                         removeLastCharacter = true;
                         newText = eCode.Text.Substring(0, eCode.Text.Length - 1);
@@ -108,8 +108,7 @@ namespace Cyredor
                 // assignment raises this handler once more.
                 if (eCode.Text.Length > 16)
                 {
-                    var text = eCode.Text;
-                    eCode.Text = text.Substring(0, 16);
+                    eCode.Text = eCode.Text.Substring(0, 16);
 
                 }
             }
