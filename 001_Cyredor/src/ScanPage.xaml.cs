@@ -39,8 +39,8 @@ namespace Cyredor {
                    }
                    // The fitter confirms the number before step 1 is completed; "Opnieuw" resumes
                    // scanning.
-                   var succeeded = await DisplayAlert(result.Text, "Is dit correct?", "Ja", "Opnieuw");
-                   if (succeeded == true) {
+                   var confirmed = await DisplayAlert(result.Text, "Is dit correct?", "Ja", "Opnieuw");
+                   if (confirmed == true) {
                        var dict = new Dictionary<string, object>();
                        dict.Add(Constants.Key_Number_WO, result.Text);
 
@@ -53,12 +53,12 @@ namespace Cyredor {
                });
             };
 
-            var boxview1 = new BoxView() {
+            var topLine = new BoxView() {
                 BackgroundColor = Colors.BackgroundDarkColor, HeightRequest = 1, VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
             this.gContent.Children.Add(this.zxing);
-            this.gContent.Children.Add(boxview1);
+            this.gContent.Children.Add(topLine);
         }
 
         /// <summary>

@@ -37,19 +37,19 @@ namespace Cyredor
 				Device.BeginInvokeOnMainThread(async () =>
 				{
 					bool validScanResult = ScannedBarCodeIsValid(result.Text);
-					string barCode = $"De barcode '{result.Text ?? "-"}' is niet geldig. Scan aub de barcode van de montagebon";
+					string errorMessage = $"De barcode '{result.Text ?? "-"}' is niet geldig. Scan aub de barcode van de montagebon";
 
 					if (!validScanResult)
 					{
 						await DisplayAlert("Ongeldige scan code",
-										   barCode,
+										   errorMessage,
 										   "OK");
 						zxing.IsAnalyzing = true;
 						return;
 					}
 
-					bool ans = await DisplayAlert(result.Text, "Is dit correct?", "Ja", "Opnieuw");
-					if (ans)
+					bool confirmed = await DisplayAlert(result.Text, "Is dit correct?", "Ja", "Opnieuw");
+					if (confirmed)
 					{
 						Dictionary<string, object> data = new Dictionary<string, object>();
 						data.Add(Constants.Key_Number_WO, result.Text);
