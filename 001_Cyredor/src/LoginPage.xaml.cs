@@ -31,19 +31,19 @@ namespace Cyredor
 
             LogoImageView.Source = Images.CyredorIcon;
 
-            var  name = AppManager.Instance.UserName;
-            var  email = AppManager.Instance.Email;
+            var name = AppManager.Instance.UserName;
+            var email = AppManager.Instance.Email;
             var code = AppManager.Instance.Code;
 
             NameLabel.Text = Strings.LoginNamePlaceholder;
             EmailLabel.Text = Strings.LoginEmailPlaceholder;
             CodeLabel.Text = Strings.LoginCodePlaceholder;
 
-            var fs = new FormattedString();
-            var fs2 = new FormattedString();
+            var titleFormattedText1 = new FormattedString();
+            var titleFormattedText2 = new FormattedString();
 
-            fs.Spans.Add(new Span { Text = "Welkom,", BackgroundColor = Color.Black });
-            fs2.Spans.Add(new Span { Text = "eerst even invullen", BackgroundColor = Color.Black });
+            titleFormattedText1.Spans.Add(new Span { Text = "Welkom,", BackgroundColor = Color.Black });
+            titleFormattedText2.Spans.Add(new Span { Text = "eerst even invullen", BackgroundColor = Color.Black });
 
             // Checks all properties for a value, shouldn't necessarily be the case but let's just check for it nonetheless
             isEditMode = !string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(email) && !string.IsNullOrEmpty(code);
@@ -55,8 +55,8 @@ namespace Cyredor
                 CodeLabel.TextColor = Colors.BackgroundDarkColor;
             }
 
-            TitleLabel1.FormattedText = fs;
-            TitleLabel2.FormattedText = fs2;
+            TitleLabel1.FormattedText = titleFormattedText1;
+            TitleLabel2.FormattedText = titleFormattedText2;
           
             // TextChanged to check for input to validate so we may activate the button
             NameEntry.TextChanged -= NameChanged;

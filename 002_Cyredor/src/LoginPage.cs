@@ -29,14 +29,11 @@ namespace Cyredor
             var currentName = AppManager.Instance.UserName;
             var currentEmail = AppManager.Instance.Email;
             var currentCode = AppManager.Instance.Code;
-            var name = Strings.LoginNamePlaceholder;
-            var email = Strings.LoginEmailPlaceholder;
-            var code = Strings.LoginCodePlaceholder;
 
             // Set placeholder texts
-            NameLabel.Text = name;
-            EmailLabel.Text = email;
-            CodeLabel.Text = code;
+            NameLabel.Text = Strings.LoginNamePlaceholder;
+            EmailLabel.Text = Strings.LoginEmailPlaceholder;
+            CodeLabel.Text = Strings.LoginCodePlaceholder;
 
             // Format texts and colors
             var titleFormattedText1 = new FormattedString();
