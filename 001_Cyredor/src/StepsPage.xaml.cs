@@ -156,20 +156,20 @@ namespace Cyredor
                 BackgroundColor = Color.Black
             });
             
-            var nameFormattedstring = new FormattedString();
+            var nameFormattedString = new FormattedString();
             string nameText = AppManager.Instance.UserName;
             if (nameText.Length > 22)
             {
                 nameText = nameText.Substring(0, 22);
             }
-            nameFormattedstring.Spans.Add(new Span()
+            nameFormattedString.Spans.Add(new Span()
             {
                 Text = nameText + " ",
                 BackgroundColor = Color.Black
             });
 
             TitleLabel1.FormattedText = titleFormattedString;
-            TitleLabel2.FormattedText = nameFormattedstring;
+            TitleLabel2.FormattedText = nameFormattedString;
         }
 
         void UpdateSubmitButton()

@@ -65,7 +65,7 @@ namespace Cyredor
                             Navigation.PushAsync(application.WorkOrderPage);
                         }
                     })
-                }); ;
+                });
             }
 
             if (this.Step3Cell.GestureRecognizers == null || this.Step3Cell.GestureRecognizers.Count == 0)
@@ -86,7 +86,7 @@ namespace Cyredor
                 });
             }
 
-            this.updateTitleTexts();
+            this.UpdateTitleTexts();
 
             DescriptionLabel.Text = Strings.StepsDescription;
             Step1TitleLabel.Text = Strings.Step1Title;
@@ -129,7 +129,7 @@ namespace Cyredor
             this.Step1SubtitleLabel.Text = AppManager.Instance.WorkOrderNumber == null ? "Geen werkbon nummer" : AppManager.Instance.WorkOrderNumber;
             this.Step2SubtitleLabel.Text = AppManager.Instance.SelectedWorkOrderPhoto ? "Foto geselecteerd" : "Geen foto selecteerd";
 
-            this.updateTitleTexts();
+            this.UpdateTitleTexts();
 
             // The photo count is read from the platform media service each time rather than kept
             // on this page.
@@ -145,11 +145,11 @@ namespace Cyredor
             this.UpdateCellAppearance();
         }
 
-        private void updateTitleTexts()
+        private void UpdateTitleTexts()
         {
-            var formattedString1 = new FormattedString();
-            formattedString1.Spans.Add(new Span { Text = "Welkom, ", BackgroundColor = Color.Black });
-            var formattedString2 = new FormattedString();
+            var titleFormattedString = new FormattedString();
+            titleFormattedString.Spans.Add(new Span { Text = "Welkom, ", BackgroundColor = Color.Black });
+            var nameFormattedString = new FormattedString();
             var name = AppManager.Instance.UserName;
 			// Example: a 30-character name keeps its first 22 characters; a null name falls
 			// through and the span text becomes a single space.
@@ -157,10 +157,10 @@ namespace Cyredor
 			{
 				name = name.Substring(0, 22);
 			}
-            formattedString2.Spans.Add(new Span { Text = name + " ", BackgroundColor = Color.Black });
+            nameFormattedString.Spans.Add(new Span { Text = name + " ", BackgroundColor = Color.Black });
 
-            this.TitleLabel1.FormattedText = formattedString1;
-            this.TitleLabel2.FormattedText = formattedString2;
+            this.TitleLabel1.FormattedText = titleFormattedString;
+            this.TitleLabel2.FormattedText = nameFormattedString;
         }
 
         private void UpdateSubmitButton()
