@@ -13,14 +13,14 @@ namespace Cyredor
 	{
 		#region Fields
 		HttpClient client;
-		static readonly string tkn = "YOUR_API_TOKEN";
+		static readonly string apiToken = "YOUR_API_TOKEN";
 		Newtonsoft.Json.JsonSerializerSettings jsonSettings;
 		#endregion
 
 		public ApiService()
 		{
 			client = new HttpClient();
-			client.BaseAddress = new Uri(string.Format("{0}", Constants.ApiURL));
+			client.BaseAddress = new Uri(Constants.ApiURL);
 			client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("multipart/form-data"));
 			// 120 seconds covers a single multipart request carrying the work-order image plus up
 			// to ten photos.
@@ -50,7 +50,7 @@ namespace Cyredor
 				// Building the form data
 				MultipartFormDataContent requestContent = new MultipartFormDataContent();
 				// Data
-				requestContent.Add(new StringContent(tkn), "token");
+				requestContent.Add(new StringContent(apiToken), "token");
 				requestContent.Add(new StringContent(name), "name");
 				requestContent.Add(new StringContent(email), "email");
 				requestContent.Add(new StringContent(workOrderNumber), "work_order");
@@ -77,10 +77,10 @@ namespace Cyredor
 				{
 					var stream = imageStreams[i];
 					// Name
-					var name2 = "image_" + (i + 1);
+					var fieldName = "image_" + (i + 1);
 
-					requestContent.Add(CreateFileContent(stream, $"{name2}.jpg", "image/jpeg", $"{name2}"),
-									   $"{name2}", $"{name2}.jpg");
+					requestContent.Add(CreateFileContent(stream, $"{fieldName}.jpg", "image/jpeg", fieldName),
+									   fieldName, $"{fieldName}.jpg");
 				}
 
 				//and send it
